@@ -14,12 +14,13 @@ public class KNmPdjefTests : IDisposable
     readonly System.Collections.Generic.List<KNmPdjef> clients = new System.Collections.Generic.List<KNmPdjef>();
     static readonly StringWriter ServerOutput = new StringWriter();
     static readonly int Port = FreePort(), IdlePort = FreePort();
-    static readonly AppServerHost Server = Start(Port, 60), IdleServer = Start(IdlePort, 1);
+    static readonly AppServerHost Server, IdleServer;
 
-    static AppServerHost Start(int port, int idleSeconds)
+    static KNmPdjefTests()
     {
         Console.SetOut(TextWriter.Synchronized(ServerOutput));
-        return AppServerHost.Open(port, idleSeconds);
+        Server = AppServerHost.Open(Port, 60);
+        IdleServer = AppServerHost.Open(IdlePort, 1);
     }
 
     static int FreePort()

@@ -71,7 +71,7 @@ namespace AppServer
 
         void Call(string operation, params object[] inputs)
         {
-            Console.WriteLine(operation + "(" + Show(inputs) + ")");
+            Console.WriteLine(operation + "(" + string.Join(", ", Array.ConvertAll(inputs, Show)) + ")");
             if (DateTime.Now - lastCall > Server.IdleLimit)
             {
                 OperationContext.Current.Channel.Abort();
@@ -85,7 +85,7 @@ namespace AppServer
             if (value is byte[])
                 return "byte[" + ((byte[])value).Length + "]";
             if (value is object[])
-                return string.Join(", ", Array.ConvertAll((object[])value, Show));
+                return "[" + string.Join(", ", Array.ConvertAll((object[])value, Show)) + "]";
             return value == null ? "null" : value.ToString();
         }
 
@@ -113,7 +113,7 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            Call("AS_GetRecords", ProviderName, Count, Options, CommandText, "[" + Show(Params) + "]", OwnerData);
+            Call("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             var records = Provider(ProviderName);
             var joined = new List<byte>();
             lock (Server.Providers)
@@ -127,7 +127,7 @@ namespace AppServer
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Call("AS_DataRequest", ProviderName, "[" + Show(Data) + "]");
+            Call("AS_DataRequest", ProviderName, Data);
             Provider(ProviderName);
             return string.Join(",", Data);
         }
@@ -199,7 +199,7 @@ namespace AppServer
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
-            Call("BuscarPathProgramaArreglo", "[" + Show(pArrPrograma) + "]", pStParams, pStTipUsua, pStCodUsua);
+            Call("BuscarPathProgramaArreglo", pArrPrograma, pStParams, pStTipUsua, pStCodUsua);
             pDataOUT = Array.ConvertAll(pArrPrograma, code =>
                 (object)(System.IO.Path.Combine(Environment.CurrentDirectory, code + ".exe") + " " + pStParams));
         }
