@@ -336,18 +336,18 @@ namespace KNmPdjefBD
             catch (System.ServiceModel.CommunicationException communicationException)
             {
 
-                // Connection and timeout failures do not throw here. The caller gets 0, p_data_out
-                // set to 0, and the exception text in p_txtError.
+                // Connection and timeout failures do not throw here. The caller gets 1, as for a
+                // refused login, p_data_out set to 0, and the exception text in p_txtError.
                 p_data_out = 0;
                 p_txtError = communicationException.Message;
-                return 0;
+                return 1;
                             }
             catch (TimeoutException timeoutException)
             {
                 p_data_out = 0;
                 p_txtError = timeoutException.Message;
 
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -610,8 +610,8 @@ namespace KNmPdjefBD
          }
 
          /// <summary>
-         /// Only the input array is sent by ref. Changes the service makes to it are not copied
-         /// back into PdataIn.
+         /// Only the input array is sent by ref. Changes the service makes to it are copied back
+         /// into PdataIn.
          /// </summary>
          public object ActualizaDesiTerminadas(ref object PdataIn, out object pDataOtu, out string pError)
          {
@@ -621,6 +621,7 @@ namespace KNmPdjefBD
                  object[] parametrosOut;
 
                  object result = com.ActualizaDesiTerminadas(ref parametrosIn, out parametrosOut, out pError);
+                 PdataIn = parametrosIn;
                  pDataOtu = parametrosOut;
                  return result;
              }
@@ -650,20 +651,22 @@ namespace KNmPdjefBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // A login result of 1 throws with the server's error text. Any other result lets the
-            // caller go on to its retry.
+            // A login result of 1, also given for a connection failure or timeout, throws with
+            // the error text. Any other result lets the caller go on to its retry.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);  
         }
 
         /// <summary>
         /// The connection values are stored so the channel can be rebuilt after a failure. Each
-        /// call replaces com with a new channel.
+        /// call aborts the channel in com, if any, and replaces it with a new one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
 
             var wrapper = new KactusDiscovery.ServiceWrapper<IKNmPdjefWCF>(valueA, valueB);
             com = wrapper.Channel;

@@ -74,7 +74,7 @@ public class KNmPdjefTests : IDisposable
 
         client = Connect(IdlePort);
         PastIdleLimit();
-        Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
+        Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
         Assert.Equal(0, dataOut);
         Assert.NotEmpty(error);
     }
