@@ -12,7 +12,7 @@ namespace KNmPdjefBD
     public interface IAppServerClient
     {
                        
-           void Set_Appserver(string valueA, string valueB);
+           void Set_Appserver(string host, string port);
 
         #region Interfase Factura
 

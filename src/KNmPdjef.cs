@@ -29,8 +29,8 @@ namespace KNmPdjefBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         
         /// <summary>
         /// Retries once after a CommunicationException or TimeoutException. The retry runs inside
@@ -650,7 +650,7 @@ namespace KNmPdjefBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A login result of 1, also given for a connection failure or timeout, throws with
             // the error text. Any other result lets the caller go on to its retry.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -661,14 +661,14 @@ namespace KNmPdjefBD
         /// The connection values are stored so the channel can be rebuilt after a failure. Each
         /// call aborts the channel in com, if any, and replaces it with a new one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
 
-            var wrapper = new KactusDiscovery.ServiceWrapper<IKNmPdjefWCF>(valueA, valueB);
+            var wrapper = new KactusDiscovery.ServiceWrapper<IKNmPdjefWCF>(host, port);
             com = wrapper.Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -8,13 +8,13 @@ namespace KactusDiscovery
     public class ServiceWrapper<T>
     {
         /// <summary>
-        /// valueA is the application server's host and valueB its port. The channel is created at
-        /// once on net.tcp://{host}:{port}/{contract name}.
+        /// Takes the application server's host and port. The channel is created at once on
+        /// net.tcp://{host}:{port}/{contract name}.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                                                "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+                                                "net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             Channel = factory.CreateChannel();
         }
 
