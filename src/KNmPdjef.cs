@@ -488,8 +488,7 @@ namespace KNmPdjefBD
              try
              {
                  object[] parametrosIn = (object[])pDataIN;
-                 int resultado = com.GenerarRMT(parametrosIn);
-                return resultado;
+                 return com.GenerarRMT(parametrosIn);
              }
              catch (System.ServiceModel.FaultException faultException)
              {
@@ -668,8 +667,7 @@ namespace KNmPdjefBD
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
 
-            var wrapper = new KactusDiscovery.ServiceWrapper<IKNmPdjefWCF>(host, port);
-            com = wrapper.Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKNmPdjefWCF>(host, port).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
