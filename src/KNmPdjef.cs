@@ -25,7 +25,7 @@ namespace KNmPdjefBD
         /// two spaces between them.
         /// </summary>
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        //Datos para inicializar el servidor cuando se recibe Excepci¾nss
+        //Datos para inicializar el servidor cuando se reciben excepciones
         object g_data_in;
         object g_data_out;
         string g_Txterror;
